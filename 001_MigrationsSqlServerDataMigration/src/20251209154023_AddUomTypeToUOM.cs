@@ -1,0 +1,1 @@
+using System; using Microsoft.EntityFrameworkCore.Infrastructure; namespace Migrations.SqlServer.Data.Migrations { [DbContext(typeof(Shared.Data.DbContexts.AppDbContext))] [global::Microsoft.EntityFrameworkCore.Migrations.Migration("20251209154023_AddUomTypeToUOM")] public partial class AddUomTypeToUOM : global::Microsoft.EntityFrameworkCore.Migrations.Migration { } }

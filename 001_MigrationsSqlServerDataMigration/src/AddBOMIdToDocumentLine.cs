@@ -1,0 +1,16 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+using Shared.Data.DbContexts;
+
+namespace Migrations.SqlServer.Data.Migrations;
+
+[Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(AppDbContext))]
+[Microsoft.EntityFrameworkCore.Migrations.Migration("20251127064842_AddBOMIdToDocumentLine")]
+public partial class AddBOMIdToDocumentLine : Migration
+{
+    /// <summary>
+    /// EF Core creates migrations through this parameterless constructor, so keep it argument-free.
+    /// </summary>
+    public AddBOMIdToDocumentLine()
+    {
+    }
+}
