@@ -1,0 +1,7 @@
+namespace Shared.Data.Entities;
+
+public class CustomerAddress : Entity
+{
+    public Guid? CustomerId { get; set; }
+    public string? Name { get; set; }
+}

@@ -1,0 +1,21 @@
+namespace Shared.Data.Entities;
+
+public class DocumentLineAllocation : Entity
+{
+    public Guid? DocumentLineId { get; set; }
+    public Guid? ProductId { get; set; }
+    public Product Product { get; set; } = null!;
+    public Guid? UOMId { get; set; }
+    public UOM? UOM { get; set; }
+    public Guid? LotId { get; set; }
+    public Lot? Lot { get; set; }
+    public decimal Quantity { get; set; }
+    public Guid? OriginHandlingUnitId { get; set; }
+    public HandlingUnit? OriginHandlingUnit { get; set; }
+    public Guid? DestinationHandlingUnitId { get; set; }
+    public HandlingUnit? DestinationHandlingUnit { get; set; }
+    public Guid? OriginLocationId { get; set; }
+    public Location? OriginLocation { get; set; }
+    public Guid? DestinationLocationId { get; set; }
+    public Location? DestinationLocation { get; set; }
+}

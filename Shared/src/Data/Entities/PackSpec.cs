@@ -1,0 +1,7 @@
+namespace Shared.Data.Entities;
+
+public class PackSpec : Entity
+{
+    public string Name { get; set; } = string.Empty;
+    public List<PackSpecLevel> PackSpecLevels { get; set; } = [];
+}

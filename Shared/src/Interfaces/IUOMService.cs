@@ -1,0 +1,5 @@
+namespace Shared.Interfaces;
+
+public interface IUOMService
+{
+}
