@@ -1,11 +1,24 @@
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
 using Shared.Data.Entities;
 using Shared.Data.ValueObjects;
+using Shared.Events;
+using Shared.Events.Interfaces;
 
 namespace Shared.Data.DbContexts;
 
 public class AppDbContext(DbContextOptions<AppDbContext> options) : DbContext(options)
 {
+    private readonly IEntityEventStore? _entityEventStore;
+
+    /// <summary>
+    /// A context whose saves publish <see cref="EntitiesChangedEvent{TEntity}"/>. Marked so that
+    /// dependency injection picks it over the options-only one.
+    /// </summary>
+    [ActivatorUtilitiesConstructor]
+    public AppDbContext(DbContextOptions<AppDbContext> options, IEntityEventStore entityEventStore) : this(options) =>
+        _entityEventStore = entityEventStore;
+
     public DbSet<Document> Documents => Set<Document>();
     public DbSet<DocumentLine> DocumentLines => Set<DocumentLine>();
     public DbSet<DocumentLineAllocation> DocumentLineAllocations => Set<DocumentLineAllocation>();
@@ -39,6 +52,22 @@ public class AppDbContext(DbContextOptions<AppDbContext> options) : DbContext(op
     public DbSet<Vehicle> Vehicles => Set<Vehicle>();
     public DbSet<User> Users => Set<User>();
     public DbSet<SequenceCounter> SequenceCounters => Set<SequenceCounter>();
+
+    public override async Task<int> SaveChangesAsync(bool acceptAllChangesOnSuccess, CancellationToken cancellationToken = default)
+    {
+        // Taken before saving: afterwards deleted entries are detached and the rest unchanged.
+        var changed = _entityEventStore == null ? [] : ChangeTracker.Entries<Entity>()
+            .Where(e => e.State is EntityState.Added or EntityState.Modified or EntityState.Deleted)
+            .Select(e => e.Entity).ToList();
+        var result = await base.SaveChangesAsync(acceptAllChangesOnSuccess, cancellationToken);
+        var publish = typeof(AppDbContext).GetMethod(nameof(PublishChanged), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!;
+        foreach (var group in changed.GroupBy(e => e.GetType()))
+            publish.MakeGenericMethod(group.Key).Invoke(null, [_entityEventStore, group]);
+        return result;
+    }
+
+    private static void PublishChanged<TEntity>(IEntityEventStore store, IEnumerable<Entity> entities) =>
+        store.Publish(new EntitiesChangedEvent<TEntity> { Ids = entities.Select(e => e.Id!.Value).ToList() });
 
     protected override void ConfigureConventions(ModelConfigurationBuilder configurationBuilder)
     {
