@@ -231,6 +231,16 @@ public class DocumentLineComponent : ComponentBase
             builder.CloseComponent();
         }
 
+        builder.OpenComponent<MudButton>(108);
+        builder.AddComponentParameter(109, "Variant", Variant.Filled);
+        builder.AddComponentParameter(110, "Size", Size.Small);
+        builder.AddComponentParameter(111, "Style", $"min-width: 35px; height: 35px; background-color: {QualityControlColor}");
+        builder.AddComponentParameter(112, "Class", "p-1 ml-2 rounded-0");
+        builder.AddComponentParameter(113, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this,
+            _ => ShowQualityControl(documentLineAllocation)));
+        builder.AddAttribute(114, "ChildContent", IconContent("fa-clipboard-check"));
+        builder.CloseComponent();
+
         builder.OpenComponent<MudButton>(92);
         builder.AddComponentParameter(93, "Variant", Variant.Filled);
         builder.AddComponentParameter(94, "Size", Size.Small);

@@ -2,12 +2,9 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
-using Server.Client.Utilities;
-using Shared.Common.Helpers;
 using Shared.Common.Models;
 using Shared.Data.Entities;
 using Shared.Data.Filters;
-using Shared.Events.Models.Import;
 using Shared.Interfaces;
 using System.Threading;
 

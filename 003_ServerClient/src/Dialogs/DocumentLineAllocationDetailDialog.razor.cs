@@ -4,10 +4,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
-using Server.Client.Validation;
 using Shared.Common.Models;
 using Shared.Data.Entities;
-using Shared.Data.Extensions;
 using Shared.Data.Filters;
 using Shared.Data.Models;
 using Shared.Data.ValueObjects;
@@ -314,7 +312,14 @@ public class DocumentLineAllocationDetailDialog : ComponentBase
     {
         builder.OpenElement(158, "div");
         builder.AddAttribute(159, "class", "d-flex flex-grow-1 justify-content-between");
-        builder.AddMarkupContent(160, "<div class=\"d-flex\"></div>");
+        builder.OpenElement(160, "div");
+        builder.AddAttribute(174, "class", "d-flex");
+        builder.OpenComponent<MudButton>(175);
+        builder.AddComponentParameter(176, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, HandlePackDocumentLineAllocationClick));
+        builder.AddComponentParameter(177, "Style", "height: 35px; min-width: 35px");
+        builder.AddAttribute(178, "ChildContent", (RenderFragment)(icon => icon.AddMarkupContent(179, "<i class=\"fa-sharp fa-light fa-pallet-boxes\"></i>")));
+        builder.CloseComponent();
+        builder.CloseElement();
         builder.OpenElement(161, "div");
         builder.AddAttribute(162, "class", "d-flex");
         builder.OpenComponent<MudButton>(163);

@@ -26,7 +26,6 @@ using System.ComponentModel;
 using Shared.Events;
 using Shared.Events.Interfaces;
 using Shared.Util;
-using Shared.Client.Services;
 
 namespace Server.Client.Pages
 {
@@ -210,11 +209,11 @@ namespace Server.Client.Pages
         {
             DialogOptions options = new DialogOptions() { FullScreen = true };
 
-            DialogParameters<TerminalSettingsDialog> parameters = new()
+            DialogParameters<SelectTerminalDialog> parameters = new()
             {
             };
 
-            IDialogReference dialogRef = await DialogService.ShowAsync<TerminalSettingsDialog>(null, parameters, options);
+            IDialogReference dialogRef = await DialogService.ShowAsync<SelectTerminalDialog>(null, parameters, options);
             DialogResult result = await dialogRef.Result;
 
             if (result != null && result.Data != null)
@@ -903,11 +902,7 @@ namespace Server.Client.Pages
                 return;
             }
 
-            var newHandlingUnit = await TryCreateHandlingUnitAsync(null);
-            // If no pallet could be created, the allocations stay unpacked and nothing is saved.
-            if (newHandlingUnit is null) { return; }
-            HandlingUnits.Add(newHandlingUnit);
-
+            PackSpec? packSpec = null;
             if(unpackedDocumentLineAllocations.Count() == 1)
             {
                 var product = unpackedDocumentLineAllocations.First().Product;
@@ -918,7 +913,13 @@ namespace Server.Client.Pages
                 };
 
                 var packSpecProduct = await PackSpecProductService.GetByProductIdAsync(product.Id.Value, includes);
+                packSpec = await SelectPackSpec(packSpecProduct.Select(psp => psp.PackSpec).ToList());
             }
+
+            var newHandlingUnit = await TryCreateHandlingUnitAsync(packSpec);
+            // If no pallet could be created, the allocations stay unpacked and nothing is saved.
+            if (newHandlingUnit is null) { return; }
+            HandlingUnits.Add(newHandlingUnit);
 
             foreach (var dla in unpackedDocumentLineAllocations)
             {
@@ -997,6 +998,35 @@ namespace Server.Client.Pages
             }
 
             return null;
+        }
+
+        private async Task<ProductPackaging?> SelectProductPackaging(List<ProductPackaging> productPackagings)
+        {
+            DialogParameters<SelectProductPackagingDialog> parameters = new()
+            {
+                { x => x.ProductPackagings, productPackagings }
+            };
+
+            IDialogReference dialogRef = await DialogService.ShowAsync<SelectProductPackagingDialog>(null, parameters, new DialogOptions() { Position = DialogPosition.TopCenter });
+            DialogResult result = await dialogRef.Result;
+            return result?.Data as ProductPackaging;
+        }
+
+        /// <summary>
+        /// No pack spec when the product has none or the dialog is closed without one.
+        /// </summary>
+        private async Task<PackSpec?> SelectPackSpec(List<PackSpec> packSpecs)
+        {
+            if (packSpecs.Count == 0) { return null; }
+
+            DialogParameters<SelectPackSpecDialog> parameters = new()
+            {
+                { x => x.PackSpecs, packSpecs }
+            };
+
+            IDialogReference dialogRef = await DialogService.ShowAsync<SelectPackSpecDialog>(null, parameters, new DialogOptions() { Position = DialogPosition.TopCenter });
+            DialogResult result = await dialogRef.Result;
+            return result?.Data as PackSpec;
         }
 
         protected Lot? CreateLotForProduct(Product product, string? supplierLotCode = null)
@@ -1345,6 +1375,8 @@ namespace Server.Client.Pages
 
                         switch (parseResult.BarcodeType)
                         {
+                            case BarcodeType.Code when selectedLine?.Product?.StockTrackingType.Code == "lot":
+                                return await TrySetLot(barcodeText);
                             default:
                                 await ShowCodeNotFound();
                                 return false;
@@ -1410,6 +1442,10 @@ namespace Server.Client.Pages
                     });
                     return;
                 }
+
+                // Otherwise the user picks one of them; closing the dialog adds nothing.
+                productPackagingId = (await SelectProductPackaging(product.ProductPackagings!))?.Id;
+                if (productPackagingId is null) { return; }
             }
 
             // A line matches on product and packaging. A line without packaging matches only a
