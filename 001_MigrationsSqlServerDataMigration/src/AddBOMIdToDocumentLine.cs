@@ -13,4 +13,23 @@ public partial class AddBOMIdToDocumentLine : Migration
     public AddBOMIdToDocumentLine()
     {
     }
+
+    /// <inheritdoc />
+    protected override void Up(MigrationBuilder migrationBuilder)
+    {
+        // Nullable: only lines made from a bill of materials name one.
+        migrationBuilder.AddColumn<Guid>(
+            name: "BOMId",
+            table: "DocumentLines",
+            type: "uniqueidentifier",
+            nullable: true);
+    }
+
+    /// <inheritdoc />
+    protected override void Down(MigrationBuilder migrationBuilder)
+    {
+        migrationBuilder.DropColumn(
+            name: "BOMId",
+            table: "DocumentLines");
+    }
 }

@@ -11,5 +11,46 @@ namespace Migrations.SqlServer.Data.Migrations
     [Migration("20251210121919_AddBaseUomToUOM")]
     public partial class AddBaseUomToUOM : Migration
     {
+        /// <inheritdoc />
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // Self-reference with no delete action given, so a unit that other units name as their
+            // base cannot be deleted until those links are cleared.
+            migrationBuilder.AddColumn<Guid>(
+                name: "BaseUomId",
+                table: "UOM",
+                type: "uniqueidentifier",
+                nullable: true);
+
+            migrationBuilder.CreateIndex(
+                name: "IX_UOM_BaseUomId",
+                table: "UOM",
+                column: "BaseUomId");
+
+            migrationBuilder.AddForeignKey(
+                name: "FK_UOM_UOM_BaseUomId",
+                table: "UOM",
+                column: "BaseUomId",
+                principalTable: "UOM",
+                principalColumn: "Id");
+        }
+
+        /// <inheritdoc />
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // The key and the index go before the column, which SQL Server will not drop while they
+            // use it.
+            migrationBuilder.DropForeignKey(
+                name: "FK_UOM_UOM_BaseUomId",
+                table: "UOM");
+
+            migrationBuilder.DropIndex(
+                name: "IX_UOM_BaseUomId",
+                table: "UOM");
+
+            migrationBuilder.DropColumn(
+                name: "BaseUomId",
+                table: "UOM");
+        }
     }
 }

@@ -13,5 +13,24 @@ namespace Migrations.SqlServer.Data.Migrations
     [Migration("20251014170850_AddCustomerDocumentReferenceToDocument")]
     public partial class AddCustomerDocumentReferenceToDocument : Migration
     {
+        /// <inheritdoc />
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // Not nullable, so existing documents get an empty reference.
+            migrationBuilder.AddColumn<string>(
+                name: "CustomerDocumentReference",
+                table: "Documents",
+                type: "nvarchar(max)",
+                nullable: false,
+                defaultValue: "");
+        }
+
+        /// <inheritdoc />
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropColumn(
+                name: "CustomerDocumentReference",
+                table: "Documents");
+        }
     }
 }

@@ -11,5 +11,25 @@ namespace Migrations.SqlServer.Data.Migrations
     [Migration("20251016145344_AddHandlingUnitIdentifierSchemeToHandlingUnit")]
     public partial class AddHandlingUnitIdentifierSchemeToHandlingUnit : Migration
     {
+        /// <inheritdoc />
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // Tells how HandlingUnitIdentifier was made (an SSCC or an internal pallet number).
+            // Existing units get an empty scheme, since the column is not nullable.
+            migrationBuilder.AddColumn<string>(
+                name: "HandlingUnitIdentifierScheme",
+                table: "HandlingUnits",
+                type: "nvarchar(max)",
+                nullable: false,
+                defaultValue: "");
+        }
+
+        /// <inheritdoc />
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropColumn(
+                name: "HandlingUnitIdentifierScheme",
+                table: "HandlingUnits");
+        }
     }
 }

@@ -14,6 +14,33 @@ namespace Migrations.SqlServer.Data.Migrations
         /// <inheritdoc />
         protected override void Up(MigrationBuilder migrationBuilder)
         {
+            // Existing product units get false for both, so none is offered in sales or purchases
+            // until it is marked.
+            migrationBuilder.AddColumn<bool>(
+                name: "UseInSales",
+                table: "ProductUoms",
+                type: "bit",
+                nullable: false,
+                defaultValue: false);
+
+            migrationBuilder.AddColumn<bool>(
+                name: "UseInPurchase",
+                table: "ProductUoms",
+                type: "bit",
+                nullable: false,
+                defaultValue: false);
+        }
+
+        /// <inheritdoc />
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropColumn(
+                name: "UseInSales",
+                table: "ProductUoms");
+
+            migrationBuilder.DropColumn(
+                name: "UseInPurchase",
+                table: "ProductUoms");
         }
     }
 }

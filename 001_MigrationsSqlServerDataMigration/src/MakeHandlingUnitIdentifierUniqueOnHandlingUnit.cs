@@ -25,11 +25,11 @@ namespace Migrations.SqlServer.Data.Migrations
                 table: "HandlingUnits",
                 column: "Id");
 
-            // Creating this unique index fails if existing rows share an Identifier value.
+            // Creating this unique index fails if existing rows share an identifier value.
             migrationBuilder.CreateIndex(
-                name: "IX_HandlingUnits_Identifier",
+                name: "IX_HandlingUnits_HandlingUnitIdentifier",
                 table: "HandlingUnits",
-                column: "Identifier",
+                column: "HandlingUnitIdentifier",
                 unique: true);
         }
 
@@ -41,7 +41,7 @@ namespace Migrations.SqlServer.Data.Migrations
                 table: "HandlingUnits");
 
             migrationBuilder.DropIndex(
-                name: "IX_HandlingUnits_Identifier",
+                name: "IX_HandlingUnits_HandlingUnitIdentifier",
                 table: "HandlingUnits");
 
             // Restores the previous constraint name on the same Id column, reversing Up.

@@ -16,12 +16,16 @@ public partial class RenameCodeFromPurchasedToCustomInLotType : Migration
     {
         // The row is matched by its fixed Id, not by its current code, so only this one lot type
         // changes.
+        // No model comes with these migrations, so the column types are given here; without them
+        // EF cannot write the SQL.
         migrationBuilder.UpdateData(
             table: "LotTypes",
-            keyColumn: "Id",
-            keyValue: new Guid("d9128417-bef5-4499-96eb-c0cb86203782"),
-            column: "Code",
-            value: "custom");
+            keyColumns: new[] { "Id" },
+            keyColumnTypes: new[] { "uniqueidentifier" },
+            keyValues: new object[] { new Guid("d9128417-bef5-4499-96eb-c0cb86203782") },
+            columns: new[] { "Code" },
+            columnTypes: new[] { "nvarchar(max)" },
+            values: new object[] { "custom" });
     }
 
     /// <inheritdoc />
@@ -30,9 +34,11 @@ public partial class RenameCodeFromPurchasedToCustomInLotType : Migration
         // Rollback writes "purchased" regardless of the row's current code.
         migrationBuilder.UpdateData(
             table: "LotTypes",
-            keyColumn: "Id",
-            keyValue: new Guid("d9128417-bef5-4499-96eb-c0cb86203782"),
-            column: "Code",
-            value: "purchased");
+            keyColumns: new[] { "Id" },
+            keyColumnTypes: new[] { "uniqueidentifier" },
+            keyValues: new object[] { new Guid("d9128417-bef5-4499-96eb-c0cb86203782") },
+            columns: new[] { "Code" },
+            columnTypes: new[] { "nvarchar(max)" },
+            values: new object[] { "purchased" });
     }
 }
