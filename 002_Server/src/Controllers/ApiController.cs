@@ -1,4 +1,3 @@
-using Server.Extensions;
 using Velopack.Logging;
 
 namespace Server.Controllers;
@@ -11,7 +10,7 @@ public class ApiController(IAppHelperService appHelperService, ILogger<ApiContro
     private readonly ILogger<ApiController> _logger = logger;
     
     [HttpGet("{applicationType}/{version?}")]
-    public async Task<IActionResult> DownloadUpdate(string applicationType, string version)
+    public async Task<IActionResult> DownloadUpdate(string applicationType, string? version)
     {
         var updatesDirectory = Path.GetFullPath(string.IsNullOrEmpty(_appHelperService.UpdatesDirectory) ? "." : _appHelperService.UpdatesDirectory);
         var appUpdateDirectory = Path.GetFullPath(Path.Join(updatesDirectory, applicationType.ToString()));

@@ -1,5 +1,3 @@
-using Shared.Constants;
-
 namespace Server.Controllers;
 
 [ApiControllerAttribute]

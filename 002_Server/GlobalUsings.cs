@@ -1,0 +1,12 @@
+global using System.IdentityModel.Tokens.Jwt;
+global using System.Security.Claims;
+global using System.Text;
+global using Microsoft.AspNetCore.Mvc;
+global using Microsoft.AspNetCore.SignalR;
+global using Microsoft.IdentityModel.Tokens;
+global using Server.Hubs;
+global using Server.Services;
+global using Shared.Common.Models;
+global using Shared.Interfaces;
+global using Velopack;
+global using Velopack.Sources;

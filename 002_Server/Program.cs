@@ -1,0 +1,60 @@
+using Microsoft.EntityFrameworkCore;
+using Server.BackgroundServices;
+using Server.Cache;
+using Server.Configuration;
+using Server.HubFilters;
+using Shared.Client.Interfaces;
+using Shared.Data.DbContexts;
+
+// Velopack's install and update hooks run here (and exit); an installed app must call it first.
+VelopackApp.Build().Run();
+
+var appHelperService = new AppHelperService();
+var settings = new SettingsManager(appHelperService).LoadSettings();
+if (!settings.Database.IsValid() || !settings.Api.IsValid())
+{
+    Console.Error.WriteLine($"Configuração inválida: reveja a base de dados e a porta da API em appsettings.json ({appHelperService.PermanentDirectory}).");
+    return 1;
+}
+
+var builder = WebApplication.CreateBuilder(args);
+builder.WebHost.ConfigureKestrel(o => o.ListenAnyIP(settings.Api.Port));
+
+builder.Services.AddSingleton(settings);
+builder.Services.AddSingleton<IAppHelperService>(appHelperService);
+builder.Services.AddDbContextFactory<AppDbContext>(o =>
+{
+    if (settings.Database.DatabaseProvider == DatabaseProvider.Sqlite)
+        o.UseSqlite(settings.Database.Sqlite.GetConnectionString(appHelperService.PermanentDirectory));
+    else
+        o.UseSqlServer(settings.Database.SqlServer.GetConnectionString(), s => s.MigrationsAssembly("Migrations.SqlServer"));
+});
+builder.Services.AddMemoryCache();
+builder.Services.AddSingleton<IDocumentLeaseStore, MemoryDocumentLeaseStore>();
+builder.Services.AddSignalR(o =>
+{
+    o.AddFilter<ActiveUserFilter>();
+    // A print call waits on the terminal's answer (a client result) while the pages' one
+    // connection may call again.
+    o.MaximumParallelInvocationsPerClient = 10;
+});
+builder.Services.AddControllersWithViews();
+builder.Services.AddSingleton<UpdateDownloaderService>();
+builder.Services.AddHostedService<UpdateDownloadBackgroundService>();
+builder.Services.AddSingleton<IApiClient, ApiClient>();
+
+var app = builder.Build();
+
+using (var db = app.Services.GetRequiredService<IDbContextFactory<AppDbContext>>().CreateDbContext())
+{
+    if (settings.Database.DatabaseProvider == DatabaseProvider.Sqlite)
+        db.Database.EnsureCreated();
+    else
+        db.Database.Migrate();
+}
+
+app.MapControllers();
+app.MapHub<ApiHub>("/hubs/api");
+app.Services.GetRequiredService<IApiClient>();
+app.Run();
+return 0;

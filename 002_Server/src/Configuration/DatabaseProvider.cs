@@ -1,0 +1,7 @@
+namespace Server.Configuration;
+
+public enum DatabaseProvider
+{
+    Sqlite,
+    SqlServer
+}

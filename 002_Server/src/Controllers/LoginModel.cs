@@ -1,0 +1,7 @@
+namespace Server.Controllers;
+
+public class LoginModel
+{
+    public string? Username { get; set; }
+    public string? Password { get; set; }
+}
