@@ -4,7 +4,10 @@ using Server.Cache;
 using Server.Configuration;
 using Server.HubFilters;
 using Shared.Client.Interfaces;
+using Shared.Common.Diagnostics;
 using Shared.Data.DbContexts;
+using Shared.Events;
+using Shared.Events.Interfaces;
 
 // Velopack's install and update hooks run here (and exit); an installed app must call it first.
 VelopackApp.Build().Run();
@@ -29,6 +32,8 @@ builder.Services.AddDbContextFactory<AppDbContext>(o =>
     else
         o.UseSqlServer(settings.Database.SqlServer.GetConnectionString(), s => s.MigrationsAssembly("Migrations.SqlServer"));
 });
+builder.Services.AddSingleton<IEntityEventStore, EntityEventStore>();
+builder.Services.AddSingleton<IDiagnosticsService, DiagnosticsService>();
 builder.Services.AddMemoryCache();
 builder.Services.AddSingleton<IDocumentLeaseStore, MemoryDocumentLeaseStore>();
 builder.Services.AddSignalR(o =>

@@ -1,0 +1,39 @@
+using Microsoft.Extensions.DependencyInjection;
+using Shared.Interfaces;
+
+namespace Server.Tests;
+
+[Collection("server")]
+public class LeaseStoreTests(ServerFixture server)
+{
+    private static readonly TimeSpan Ttl = TimeSpan.FromSeconds(30);
+    private readonly IDocumentLeaseStore _store = server.Services.GetRequiredService<IDocumentLeaseStore>();
+    private readonly Guid _documentId = Guid.NewGuid();
+    private readonly Guid _terminal = Guid.NewGuid();
+
+    [Fact]
+    public async Task Acquire_IsRefusedToAnotherTerminalWhileTheLeaseLives_ButForceTakesIt()
+    {
+        var lease = await _store.AcquireAsync(_documentId, _terminal, Ttl);
+        var other = Guid.NewGuid();
+
+        Assert.NotNull(lease);
+        Assert.Null(await _store.AcquireAsync(_documentId, other, Ttl));
+        Assert.NotNull(await _store.AcquireAsync(_documentId, _terminal, Ttl));
+        var forced = await _store.ForceAcquireAsync(_documentId, other, Ttl);
+        Assert.Equal(other, (await _store.FindByDocumentIdAsync(_documentId))!.TerminalId);
+        Assert.Null(await _store.RenewAsync(lease!, Ttl));
+        Assert.NotNull(await _store.RenewAsync(forced!, Ttl));
+    }
+
+    [Fact]
+    public async Task Release_OnlyByItsSession_ThenAnotherTerminalMayAcquire()
+    {
+        var lease = await _store.AcquireAsync(_documentId, _terminal, Ttl);
+
+        Assert.False(await _store.ReleaseAsync(new() { DocumentId = _documentId, SessionId = "other" }));
+        Assert.True(await _store.ReleaseAsync(lease!));
+        Assert.Null(await _store.RenewAsync(lease!, Ttl));
+        Assert.NotNull(await _store.AcquireAsync(_documentId, Guid.NewGuid(), Ttl));
+    }
+}
