@@ -182,4 +182,43 @@ public class ServiceTests
         supplier = await suppliers.FindByIdAsync(id, ["SupplierLayingHouses"]);
         Assert.Equal("Quinta Nova 0PT1,0PT2", $"{supplier.Name} {string.Join(",", supplier.SupplierLayingHouses.Select(h => h.EggProducerCode).Order())}");
     }
+
+    [Theory]
+    [InlineData("L1", 1)]
+    [InlineData("F1", 1)]
+    [InlineData("L2", 0)]
+    public async Task LotsAreFoundByTheirCodeOrTheirSupplierLotCode(string code, int found)
+    {
+        using var db = Create();
+        await AddAsync(db, new Lot { Code = "L1", SupplierLotCode = "F1", ProductId = Egg }, new Lot { Code = "L2", SupplierLotCode = "F1", ProductId = Packed });
+
+        Assert.Equal(found, (await new LotService(db).GetAllAsync(new() { ProductId = Egg, Code = code })).Count);
+    }
+
+    [Fact]
+    public async Task PendingOrdersAreTheConfirmedCustomerOrders()
+    {
+        using var db = Create();
+        Customer waiting = new() { Id = Guid.NewGuid(), Name = "Ana" }, served = new() { Id = Guid.NewGuid(), Name = "Bruno" };
+        var (confirmed, shipped) = (Document(DocumentType.ECId, DocumentStatus.ConfirmedId), Document(DocumentType.ECId, DocumentStatus.FinishedId));
+        (confirmed.CustomerId, shipped.CustomerId) = (waiting.Id, served.Id);
+        await AddAsync(db, waiting, served, confirmed, shipped);
+
+        Assert.Equal("Ana", Assert.Single((await new CustomerService(db).GetPaginatedAsync(1, 10, null, true, null)).Items).Name);
+        var filter = new DocumentFilter { DocumentTypeId = DocumentType.ECId, DocumentStatusIds = [DocumentStatus.ConfirmedId] };
+        Assert.Equal(confirmed.Id, Assert.Single(await new DocumentService(db).GetAllAsync(filter, [])).Id);
+        filter.CustomerId = served.Id;
+        Assert.Empty(await new DocumentService(db).GetAllAsync(filter, []));
+    }
+
+    [Fact]
+    public async Task LocationsWithStockAreListedWithTheirParent()
+    {
+        using var db = Create();
+        await AddAsync(db, new Location { Name = "Cais", HasStock = true });
+        var locations = new LocationService(db);
+
+        Assert.Equal(["Armazém 1 Sede", "Armazém 2 Sede", "Cais "], (await locations.GetAllAsync(new() { HasStock = true }, ["Parent"])).Select(l => $"{l.Name} {l.Parent?.Name}"));
+        Assert.Equal(2, (await locations.GetAllAsync(new() { ParentId = Site }, [])).Count);
+    }
 }

@@ -62,6 +62,8 @@ public class DocumentService(IDbContextFactory<AppDbContext> contextFactory) : D
             }
             var lineRow = Upsert(context, row.DocumentLines, line);
             lineRow.DocumentId = row.Id;
+            // The pages treat a line's allocations as possibly missing.
+            line.DocumentLineAllocations ??= [];
             foreach (var allocation in line.DocumentLineAllocations)
             {
                 if (allocation.Lot != null)
