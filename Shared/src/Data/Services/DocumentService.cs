@@ -45,11 +45,11 @@ public class DocumentService(IDbContextFactory<AppDbContext> contextFactory) : D
         (row.Number, row.Barcode, row.CreatedAt) = (number, barcode, createdAt);
         if (isNew)
         {
-            var typeCode = (await context.DocumentTypes.FindAsync(row.DocumentTypeId))!.Code;
+            var prefix = $"{(await context.DocumentTypes.FindAsync(row.DocumentTypeId))!.Code}{(await context.Series.FindAsync(row.SeriesId))?.Code}";
             row.CreatedAt = DateTime.Now;
             row.Number = (int)await _counters.AllocateNextAsync("document", $"{row.SeriesId}-{row.DocumentTypeId}");
             // The barcode goes into the page's address, so only letters, digits and the dash.
-            row.Barcode = $"{string.Concat($"{typeCode}{(await context.Series.FindAsync(row.SeriesId))?.Code}".Where(char.IsAsciiLetterOrDigit))}-{row.Number:D5}";
+            row.Barcode = $"{string.Concat(prefix.Where(char.IsAsciiLetterOrDigit))}-{row.Number:D5}";
         }
 
         // Lines without a number go after the numbered ones, so they keep their place on reload.
