@@ -6,6 +6,7 @@ using Server.HubFilters;
 using Shared.Client.Interfaces;
 using Shared.Common.Diagnostics;
 using Shared.Data.DbContexts;
+using Shared.Data.Services;
 using Shared.Events;
 using Shared.Events.Interfaces;
 
@@ -32,6 +33,7 @@ builder.Services.AddDbContextFactory<AppDbContext>(o =>
     else
         o.UseSqlServer(settings.Database.SqlServer.GetConnectionString(), s => s.MigrationsAssembly("Migrations.SqlServer"));
 });
+builder.Services.AddDataServices();
 builder.Services.AddSingleton<IEntityEventStore, EntityEventStore>();
 builder.Services.AddSingleton<IDiagnosticsService, DiagnosticsService>();
 builder.Services.AddMemoryCache();

@@ -39,6 +39,6 @@ public class WebTests(ServerFixture server)
         var response = await server.Http().PostAsJsonAsync("/auth/login", new { username, password });
 
         Assert.Equal(status, response.StatusCode);
-        if (status == HttpStatusCode.OK) Assert.Equal(3, (await response.Content.ReadFromJsonAsync<string>())!.Split('.').Length);
+        if (status == HttpStatusCode.OK) Assert.Equal(3, (await response.Content.ReadAsStringAsync()).Split('.').Length);
     }
 }
