@@ -62,6 +62,7 @@ using (var db = app.Services.GetRequiredService<IDbContextFactory<AppDbContext>>
 
 app.MapControllers();
 app.MapHub<ApiHub>("/hubs/api");
+// The pages' client starts connecting to the hub now, not at the first page that asks for it.
 app.Services.GetRequiredService<IApiClient>();
 app.Run();
 return 0;

@@ -11,9 +11,9 @@ public class AppHelperService : IAppHelperService
     public bool IsInstalled => _locator.CurrentlyInstalledVersion != null;
 
     // An update replaces the installed app's files, so an installed app keeps its settings and data
-    // in its own folder under the user's local application data.
+    // in its own folder under the user's local application data (made at its first start).
     public string PermanentDirectory => IsInstalled
-        ? Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), _locator.AppId!)
+        ? Directory.CreateDirectory(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), _locator.AppId!)).FullName
         : BaseDirectory;
 
     public string Environment => System.Environment.GetEnvironmentVariable("ASPNETCORE_ENVIRONMENT") ?? "Production";

@@ -18,7 +18,7 @@ public class UpdateDownloaderService(AppSettings settings, IAppHelperService app
     {
         if (string.IsNullOrWhiteSpace(_settings.UpdatesUrl)) return false;
         var upstream = await GetNewestAsync(Upstream(applicationType));
-        var local = await GetNewestAsync(new SimpleFileSource(new DirectoryInfo(Directory(applicationType))));
+        var local = await GetNewestAsync(new SimpleFileSource(new DirectoryInfo(LocalDirectory(applicationType))));
         return upstream != null && (local == null || upstream.Version > local.Version);
     }
 
@@ -26,14 +26,14 @@ public class UpdateDownloaderService(AppSettings settings, IAppHelperService app
     {
         var source = Upstream(applicationType);
         var asset = await GetNewestAsync(source) ?? throw new InvalidOperationException($"No full package for {applicationType}.");
-        var directory = System.IO.Directory.CreateDirectory(Directory(applicationType)).FullName;
+        var directory = Directory.CreateDirectory(LocalDirectory(applicationType)).FullName;
         await source.DownloadReleaseEntry(NullVelopackLogger.Instance, asset, Path.Combine(directory, asset.FileName), _ => { }, cancellationToken);
         // The feed names only the newest package: it is the one the terminals are given.
         var feed = new { Assets = new[] { new { asset.PackageId, Version = asset.Version.ToString(), Type = asset.Type.ToString(), asset.FileName, asset.SHA1, asset.SHA256, asset.Size } } };
         await File.WriteAllTextAsync(Path.Combine(directory, $"releases.{_channel}.json"), JsonSerializer.Serialize(feed), cancellationToken);
     }
 
-    private string Directory(ApplicationType applicationType) => Path.Combine(_appHelperService.UpdatesDirectory!, applicationType.ToString());
+    private string LocalDirectory(ApplicationType applicationType) => Path.Combine(_appHelperService.UpdatesDirectory!, applicationType.ToString());
 
     private SimpleWebSource Upstream(ApplicationType applicationType) => new($"{_settings.UpdatesUrl.TrimEnd('/')}/{applicationType}/");
 
