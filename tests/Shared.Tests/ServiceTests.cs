@@ -72,13 +72,18 @@ public class ServiceTests
         }
     }
 
+    private sealed class FileDb(DbContextOptions<AppDbContext> options) : IDbContextFactory<AppDbContext>
+    {
+        public AppDbContext CreateDbContext() => new(options);
+    }
+
     [Fact]
     public async Task CountersNeverRepeatUnderConcurrentCalls()
     {
         var path = Path.Combine(Path.GetTempPath(), $"counters-{Guid.NewGuid()}.db");
         try
         {
-            var factory = new PooledDbContextFactory<AppDbContext>(new DbContextOptionsBuilder<AppDbContext>().UseSqlite($"Data Source={path}").AddInterceptors(new SlowSaves()).Options);
+            var factory = new FileDb(new DbContextOptionsBuilder<AppDbContext>().UseSqlite($"Data Source={path}").AddInterceptors(new SlowSaves()).Options);
             await factory.CreateDbContext().Database.EnsureCreatedAsync();
             var counters = new SequenceCounterService(factory);
 
