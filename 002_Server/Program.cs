@@ -1,4 +1,7 @@
 using Microsoft.EntityFrameworkCore;
+using MudBlazor.Services;
+using Server.Client;
+using Server.Client.Services;
 using Server.BackgroundServices;
 using Server.Cache;
 using Server.Configuration;
@@ -23,6 +26,9 @@ if (!settings.Database.IsValid() || !settings.Api.IsValid())
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.ConfigureKestrel(o => o.ListenAnyIP(settings.Api.Port));
+// Run from the build output (not published), the pages' scripts and styles are read where the
+// build left them, in every environment.
+builder.WebHost.UseStaticWebAssets();
 
 builder.Services.AddSingleton(settings);
 builder.Services.AddSingleton<IAppHelperService>(appHelperService);
@@ -49,6 +55,10 @@ builder.Services.AddControllersWithViews();
 builder.Services.AddSingleton<UpdateDownloaderService>();
 builder.Services.AddHostedService<UpdateDownloadBackgroundService>();
 builder.Services.AddSingleton<IApiClient, ApiClient>();
+builder.Services.AddRazorComponents().AddInteractiveServerComponents();
+builder.Services.AddMudServices();
+builder.Services.AddScoped<LayoutService>();
+builder.Services.AddScoped<BarcodeProcessor>();
 
 var app = builder.Build();
 
@@ -60,6 +70,12 @@ using (var db = app.Services.GetRequiredService<IDbContextFactory<AppDbContext>>
         db.Database.Migrate();
 }
 
+// The scan-terminal pages live under /scan-terminal/; the other endpoints keep their paths.
+app.UsePathBase("/scan-terminal");
+app.UseRouting();
+app.UseAntiforgery();
+app.MapStaticAssets();
+app.MapRazorComponents<App>().AddInteractiveServerRenderMode();
 app.MapControllers();
 app.MapHub<ApiHub>("/hubs/api");
 // The pages' client starts connecting to the hub now, not at the first page that asks for it.
