@@ -475,6 +475,12 @@ namespace Server.Client.Pages
             LayoutService.OnTextInputAction += HandleTextInputAction;
 
             await LoadDocumentAsync(Barcode);
+            // An unknown barcode has already sent the user back: there is no document to hold.
+            if (documentModel.Id == null)
+            {
+                ChangeLoaderVisibility.Invoke(false);
+                return;
+            }
 
             // Acquire lease for current document edit
 
