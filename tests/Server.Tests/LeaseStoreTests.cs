@@ -22,8 +22,21 @@ public class LeaseStoreTests(ServerFixture server)
         Assert.NotNull(await _store.AcquireAsync(_documentId, _terminal, Ttl));
         var forced = await _store.ForceAcquireAsync(_documentId, other, Ttl);
         Assert.Equal(other, (await _store.FindByDocumentIdAsync(_documentId))!.TerminalId);
+        await Task.Delay(300);
+        Assert.Contains(await _store.GetActiveAsync(), l => l.SessionId == forced!.SessionId);
         Assert.Null(await _store.RenewAsync(lease!, Ttl));
         Assert.NotNull(await _store.RenewAsync(forced!, Ttl));
+    }
+
+    [Fact]
+    public async Task AnExpiredLease_TakenByAnotherTerminal_KeepsTheNewLeaseActive()
+    {
+        await _store.AcquireAsync(_documentId, _terminal, TimeSpan.FromMilliseconds(50));
+        await Task.Delay(100);
+        var lease = await _store.AcquireAsync(_documentId, Guid.NewGuid(), Ttl);
+        await Task.Delay(300);
+
+        Assert.Contains(await _store.GetActiveAsync(), l => l.SessionId == lease!.SessionId);
     }
 
     [Fact]

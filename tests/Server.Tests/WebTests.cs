@@ -1,3 +1,4 @@
+using System.IdentityModel.Tokens.Jwt;
 using System.Net;
 using System.Net.Http.Json;
 using Microsoft.EntityFrameworkCore;
@@ -39,6 +40,6 @@ public class WebTests(ServerFixture server)
         var response = await server.Http().PostAsJsonAsync("/auth/login", new { username, password });
 
         Assert.Equal(status, response.StatusCode);
-        if (status == HttpStatusCode.OK) Assert.Equal(3, (await response.Content.ReadAsStringAsync()).Split('.').Length);
+        if (status == HttpStatusCode.OK) Assert.Equal(username, new JwtSecurityTokenHandler().ReadJwtToken(await response.Content.ReadAsStringAsync()).Subject);
     }
 }

@@ -202,21 +202,21 @@ public class MemoryDocumentLeaseStore : IDocumentLeaseStore
             Priority = CacheItemPriority.NeverRemove
         };
         
-        options.RegisterPostEvictionCallback((_, _, reason, state) =>
+        options.RegisterPostEvictionCallback((_, value, reason, state) =>
         {
             var (store, docId) = ((MemoryDocumentLeaseStore, Guid))state!;
             
             if (reason != EvictionReason.Removed)
             {
-                if (_activeLeases.TryGetValue(docId, out var doc) && doc != null)
+                if (_activeLeases.TryGetValue(docId, out var doc) && doc != null && (reason == EvictionReason.Replaced || doc == value))
                 {
                     _ = store._apiHubContext.Clients.All.DocumentLease_Updated(doc);
                 }
             }
 
-            if (reason != EvictionReason.Replaced)
+            if (reason != EvictionReason.Replaced && value is DocumentLease evicted)
             {
-                _activeLeases.TryRemove(docId, out _);
+                _activeLeases.TryRemove(new KeyValuePair<Guid, DocumentLease>(docId, evicted));
             }
             
         }, (this, documentId));

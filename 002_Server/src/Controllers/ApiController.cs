@@ -26,8 +26,11 @@ public class ApiController(IAppHelperService appHelperService, ILogger<ApiContro
         
         var newAsset = (await source.GetReleaseFeed(NullVelopackLogger.Instance, null, VelopackRuntimeInfo.GetOsShortName(VelopackRuntimeInfo.SystemOs))).Assets
             .Where(r => r.Type == VelopackAssetType.Full)
-            .MaxBy(x => x.Version)
-            ?? throw new InvalidOperationException("No valid updates found.");
+            .MaxBy(x => x.Version);
+        if (newAsset == null)
+        {
+            return NotFound($"Update file for {applicationType} was not found.");
+        }
         
         var filePath = Path.Join(appUpdateDirectory, newAsset.FileName);
         

@@ -12,6 +12,7 @@ public class AuthController : ControllerBase
     {
         _configuration = configuration;
         _userService = userService;
+        _jwtSecret = configuration["Jwt:Secret"] ?? _jwtSecret;
     }
 
     [HttpPost("login")]
@@ -21,7 +22,7 @@ public class AuthController : ControllerBase
 
         if (isAuthenticated)
         {
-            var token = GenerateJwtToken();
+            var token = GenerateJwtToken(login.Username);
             return Ok(token);
         }
 
@@ -50,14 +51,14 @@ public class AuthController : ControllerBase
         return BCrypt.Net.BCrypt.Verify(login.Password, user.Password);
     }
 
-    private string GenerateJwtToken()
+    private string GenerateJwtToken(string username)
     {
         var key = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(_jwtSecret));
         var credentials = new SigningCredentials(key, SecurityAlgorithms.HmacSha256);
 
         var claims = new[]
         {
-            new Claim("sub", "user"),
+            new Claim("sub", username),
             new Claim("jti", Guid.NewGuid().ToString())
         };
     
