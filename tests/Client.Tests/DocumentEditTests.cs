@@ -106,6 +106,21 @@ public class DocumentEditTests : PageTest
     }
 
     [Fact]
+    public async Task PackingInsideTheScanDialog_KeepsTheScannedAllocation()
+    {
+        var page = Open("EX", "EXBO-00001");
+        Scan(page, "(01)15601234000037");
+        Dialogs.WaitForElement(".mud-dialog button:has(.fa-pallet-boxes)").Click();
+        page.WaitForAssertion(() => Assert.Single(Prints));
+        DialogButton("Confirmar");
+
+        page.FindAll("button").First(b => b.TextContent == "Gravar").Click();
+        DialogButton("OK");
+        var allocation = (await StoredAsync("EXBO-00001")).DocumentLines[1].DocumentLineAllocations.Single();
+        Assert.Equal("056012340000000016", allocation.DestinationHandlingUnit!.HandlingUnitIdentifier);
+    }
+
+    [Fact]
     public async Task Packing_WithoutACompanyGs1Prefix_IsRefused()
     {
         await using (var context = Db.CreateDbContext())
@@ -119,6 +134,8 @@ public class DocumentEditTests : PageTest
         page.WaitForElement(".mud-card .fa-trash");
 
         page.FindAll("button:has(.fa-pallet-boxes)").Last().Click();
+        Dialogs.WaitForElement(".mud-dialog .mud-select .mud-input-control-input-container > div").MouseDown();
+        Popovers.WaitForAssertion(() => Popovers.FindAll(".mud-list-item").First(i => i.TextContent.Contains("[Sem Especificação]")).Click());
         DialogButton("Confirmar");
         page.WaitForAssertion(() => Assert.Contains("O prefixo GS1 da empresa não está definido.", Snackbars()));
         Assert.Empty(Db.CreateDbContext().HandlingUnits.Where(h => h.HandlingUnitIdentifier.StartsWith("0560123400")));
@@ -140,6 +157,31 @@ public class DocumentEditTests : PageTest
     }
 
     [Fact]
+    public async Task ATransitRefusedByValidation_LeavesTheDocumentOpen_ForTheNextSave()
+    {
+        await using (var context = Db.CreateDbContext())
+        {
+            var document = context.Documents.Single(d => d.Barcode == "TIBO-00001");
+            document.DocumentTypeId = context.DocumentTypes.Single(t => t.Code == "GT").Id;
+            (document.DriverId, document.VehicleId) = (context.Drivers.First().Id, context.Vehicles.First().Id);
+            await context.SaveChangesAsync();
+        }
+        var page = Open("GT", "TIBO-00001");
+        Scan(page, "056012349000000019");
+        Dialogs.WaitForElement(".mud-dialog input").Change("-1");
+        DialogButton("Confirmar");
+        page.WaitForElement(".mud-card .fa-trash");
+
+        Menu(page, "Em Trânsito");
+        DialogButton("Sim");
+        page.WaitForAssertion(() => Assert.Contains("Quantidade negativa", Snackbars()));
+        page.Find(".mud-card button:has(.fa-trash)").Click();
+        page.FindAll("button").First(b => b.TextContent == "Gravar").Click();
+        DialogButton("OK");
+        Assert.Equal("open", (await StoredAsync("TIBO-00001")).DocumentStatus.Code);
+    }
+
+    [Fact]
     public async Task TheLease_IsTakenOnOpen_AndReleasedOnDispose()
     {
         var documentId = new Guid("DC000000-0000-4000-8000-000000000006");
@@ -149,5 +191,9 @@ public class DocumentEditTests : PageTest
 
         await DisposeComponentsAsync();
         Assert.Null(await leases.FindByDocumentIdAsync(documentId));
+
+        var unknown = RenderEdit("TI", "TIBO-00404");
+        unknown.WaitForAssertion(() => Assert.Contains("Erro interno: Documento não encontrado", Snackbars()));
+        Assert.Empty(await leases.GetActiveAsync());
     }
 }

@@ -63,6 +63,12 @@ public class DocumentNewTests : PageTest
     [Fact]
     public async Task External_GoesToAnotherSiteWithDriverAndVehicle()
     {
+        // A site that holds stock itself has no parent to be listed under.
+        using (var db = Db.CreateDbContext())
+        {
+            db.Locations.Single(l => l.Code == "EXT").HasStock = true;
+            db.SaveChanges();
+        }
         var page = RenderNew("GT");
         page.WaitForElement(".mud-grid");
         Pick(page, "Armazem Origem", "Produto Acabado");

@@ -327,8 +327,9 @@ public class DocumentLineComponent : ComponentBase
 
     protected void AddRemainingQuantity(DocumentLineAllocationModel documentLineAllocation)
     {
-        // Sets the allocation to the line's full ordered quantity, then refreshes the line total.
-        documentLineAllocation.Quantity = DocumentLine.OrderedQuantity;
+        // Adds to the allocation what the line still lacks of its ordered quantity, then refreshes
+        // the line total.
+        documentLineAllocation.Quantity += DocumentLine.OrderedQuantity - DocumentLine.Quantity;
         DocumentLine.RecalculateQuantity();
     }
 

@@ -13,9 +13,8 @@ using System.Linq;
 namespace Server.Client.Dialogs;
 
 /// <summary>
-/// Dialog that picks one PackSpec from PackSpecs and closes with it. Confirm does nothing while the
-/// selection is null, so the dialog stays open until a spec is chosen or it is dismissed another
-/// way.
+/// Dialog that picks one PackSpec from PackSpecs, or none ("[Sem Especificação]"), and closes with
+/// it.
 /// </summary>
 public class SelectPackSpecDialog : ComponentBase
 {
@@ -31,17 +30,13 @@ public class SelectPackSpecDialog : ComponentBase
 
     protected override void OnInitialized()
     {
-        // Preselects the first spec so Confirm works at once. With an empty list this gives null,
-        // and Confirm cannot close until the list offers a spec.
+        // Preselects the first spec. With an empty list this gives null, the no-specification entry.
         selectedPackSpec = PackSpecs.FirstOrDefault();
     }
 
     private void Confirm()
     {
-        // A null selection leaves the dialog open instead of returning an empty result.
-        if (selectedPackSpec is null)
-            return;
-
+        // A null selection is the no-specification entry: the pallet gets no pack spec.
         MudDialog.Close(DialogResult.Ok(selectedPackSpec));
     }
 
@@ -62,8 +57,7 @@ public class SelectPackSpecDialog : ComponentBase
             {
                 items.OpenComponent<MudSelectItem<PackSpec>>(11);
                 items.AddComponentParameter(12, "Style", "color: white");
-                // The "[Sem Especificação]" entry maps to null. Choosing it sets the selection to
-                // null, so Confirm then does nothing and this entry can never be returned.
+                // The "[Sem Especificação]" entry maps to null.
                 items.AddComponentParameter(13, "Value", null);
                 items.AddComponentParameter(14, "ChildContent", (RenderFragment)(text => text.AddMarkupContent(15, "[Sem Especificação]")));
                 items.CloseComponent();

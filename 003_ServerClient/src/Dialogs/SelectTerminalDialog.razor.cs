@@ -17,7 +17,7 @@ namespace Server.Client.Dialogs;
 /// Dialog that picks a handheld terminal. It loads its own list through terminalService and reloads
 /// it whenever terminals change in the entity event store.
 /// </summary>
-public class SelectTerminalDialog : ComponentBase
+public class SelectTerminalDialog : ComponentBase, IDisposable
 {
     [CascadingParameter] private IMudDialogInstance MudDialog { get; set; } = null!;
 
@@ -28,12 +28,13 @@ public class SelectTerminalDialog : ComponentBase
 
     private Terminal? selectedTerminal;
     private List<Terminal> terminals = new List<Terminal>();
+    private IDisposable? terminalsChangedRegistration;
     protected override async Task OnInitializedAsync()
     {
         // The handler re-queries terminals on every terminal change, so the list stays current
         // while the dialog is open. Its task is not awaited, so errors from that reload are not
-        // observed here, and nothing shown unregisters the handler when the dialog closes.
-        entityEventStore.RegisterHandler<EntitiesChangedEvent<Terminal>>((evt) =>
+        // observed here; the handler is unregistered when the dialog closes (Dispose).
+        terminalsChangedRegistration = entityEventStore.RegisterHandler<EntitiesChangedEvent<Terminal>>((evt) =>
         {
             RefreshTerminals();
         });
@@ -51,6 +52,8 @@ public class SelectTerminalDialog : ComponentBase
         // flow, where no re-render would happen by itself.
         StateHasChanged();
     }
+
+    public void Dispose() => terminalsChangedRegistration?.Dispose();
 
     private void Confirm()
     {

@@ -261,6 +261,9 @@ namespace Server.Client.Pages
 
                 var editedDocumentLineAllocation = await ShowDocumentLineAllocationDetailDialog(relevantDocumentLineAllocation, documentLineModel.GetEntity());
                 if (editedDocumentLineAllocation == null) { return; }
+                // Packing inside the dialog saves and reloads the document: the line is then the
+                // reloaded one.
+                documentLineModel = documentModel.DocumentLines.FirstOrDefault(dl => dl.Id != null && dl.Id == documentLineModel.Id) ?? documentLineModel;
 
                 documentLineModel.DocumentLineAllocations.Add(new(editedDocumentLineAllocation));
                 documentLineModel.RecalculateQuantity();
@@ -490,6 +493,8 @@ namespace Server.Client.Pages
             // 30 seconds or more, the lease can lapse between renewals.
             documentLease = await DocumentLeaseStore.AcquireAsync(documentModel.Id.Value, CurrentTerminal.Id.Value, TimeSpan.FromSeconds(30));
             Console.WriteLine($"documentLease is null: {documentLease == null}");
+            // Left while it loaded: the page is already disposed, so what it took is given back.
+            if (_disposed) { await DisposeAsync(); return; }
 
             // Renewal also runs when the API client reconnects, so a lease that lapsed while the
             // terminal was offline is taken again at once instead of waiting for the next tick.
@@ -1558,10 +1563,13 @@ namespace Server.Client.Pages
                 UOM = documentLine.UOM,
             };
 
-            // The dialog edits a separate entity built from the allocation. The allocation added
-            // below is the one built here; the edited copy is used only to detect cancellation.
+            // The dialog edits the allocation's own entity (GetEntity returns it), so the
+            // allocation added below carries the edits; a null result is a cancel.
             var editedLineAllocation = await ShowDocumentLineAllocationDetailDialog(line.GetEntity(), documentLine.GetEntity());
             if (editedLineAllocation == null) { return; }
+            // Packing inside the dialog saves and reloads the document: the line is then the
+            // reloaded one.
+            documentLine = documentModel.DocumentLines.FirstOrDefault(dl => dl.Id != null && dl.Id == documentLine.Id) ?? documentLine;
 
             if (line != null)
             {
@@ -1848,11 +1856,9 @@ namespace Server.Client.Pages
                 if (confirmed != true) { return; }
             }
 
-            // In transit is set on the model itself before saving, so a failed save leaves the
-            // model showing that status.
-            documentModel.DocumentStatus = inTransitDocumentStatus;
-
-            var document = await Save();
+            // The status is passed to Save so it is set only on the saved copy: a failed save
+            // leaves the model open, as finishing does.
+            var document = await Save(inTransitDocumentStatus);
             if (document != null)
             {
                 if (CurrentTerminal.DocumentPrinterTerminalId is not null && !string.IsNullOrWhiteSpace(CurrentTerminal.DocumentPrinter) && !string.IsNullOrWhiteSpace(CurrentTerminal.DocumentReport))
@@ -1904,8 +1910,11 @@ namespace Server.Client.Pages
         /// or scan can start against a page that is going away. The lease is released only if one
         /// is held.
         /// </summary>
+        private bool _disposed;
+
         public async ValueTask DisposeAsync()
         {
+            _disposed = true;
             LayoutService.OnTextInputAction -= HandleTextInputAction;
             apiClient.Connected -= RenewDocumenLease;
 

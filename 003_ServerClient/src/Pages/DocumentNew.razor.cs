@@ -258,7 +258,7 @@ public partial class DocumentNew
                         HasStock = true
                     }, new string[] { "Parent" });
                 DestinationLocations = locations
-                    .Where(l => l.ParentId != DocumentModel.OriginLocation.ParentId)
+                    .Where(l => l.Parent != null && l.ParentId != DocumentModel.OriginLocation.ParentId)
                     .GroupBy(l => l.Parent.Id)
                     .ToDictionary(g => g.First().Parent, g => g.ToList());
 

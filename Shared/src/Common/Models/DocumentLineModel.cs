@@ -18,6 +18,7 @@ public class DocumentLineModel(DocumentLine entity)
         get => _product;
         set { _product = value; entity.Product = value?.GetEntity(); entity.ProductId = value?.Id; }
     }
+    public Guid? Id => entity.Id;
     public ProductPackaging? ProductPackaging { get => entity.ProductPackaging; set { entity.ProductPackaging = value; entity.ProductPackagingId = value?.Id; } }
     public UOM? UOM { get => entity.UOM; set { entity.UOM = value; entity.UOMId = value?.Id; } }
     public decimal Quantity { get => entity.Quantity; set => entity.Quantity = value; }
