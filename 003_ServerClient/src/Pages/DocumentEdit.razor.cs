@@ -261,15 +261,20 @@ namespace Server.Client.Pages
 
                 var editedDocumentLineAllocation = await ShowDocumentLineAllocationDetailDialog(relevantDocumentLineAllocation, documentLineModel.GetEntity());
                 if (editedDocumentLineAllocation == null) { return; }
-                // Packing inside the dialog saves and reloads the document: the line is then the
-                // reloaded one.
-                documentLineModel = documentModel.DocumentLines.FirstOrDefault(dl => dl.Id != null && dl.Id == documentLineModel.Id) ?? documentLineModel;
+                documentLineModel = ReloadedLine(documentLineModel);
 
                 documentLineModel.DocumentLineAllocations.Add(new(editedDocumentLineAllocation));
                 documentLineModel.RecalculateQuantity();
                 StateHasChanged();
             }
         }
+
+        /// <summary>
+        /// Packing inside the allocation dialog saves and reloads the document: a saved line is then
+        /// the reloaded one with its id; a line not yet saved stays as it is.
+        /// </summary>
+        private DocumentLineModel ReloadedLine(DocumentLineModel documentLine) =>
+            documentModel.DocumentLines.FirstOrDefault(dl => dl.Id != null && dl.Id == documentLine.Id) ?? documentLine;
 
         protected async Task HandleDuplicateDocumentLineAllocationClick((DocumentLineModel documentLineModel, DocumentLineAllocationModel documentLineAllocationModel) data)
         {
@@ -1567,9 +1572,7 @@ namespace Server.Client.Pages
             // allocation added below carries the edits; a null result is a cancel.
             var editedLineAllocation = await ShowDocumentLineAllocationDetailDialog(line.GetEntity(), documentLine.GetEntity());
             if (editedLineAllocation == null) { return; }
-            // Packing inside the dialog saves and reloads the document: the line is then the
-            // reloaded one.
-            documentLine = documentModel.DocumentLines.FirstOrDefault(dl => dl.Id != null && dl.Id == documentLine.Id) ?? documentLine;
+            documentLine = ReloadedLine(documentLine);
 
             if (line != null)
             {
@@ -1905,13 +1908,13 @@ namespace Server.Client.Pages
             NavigationManager.NavigateTo("/scan-terminal/Documents/" + DocTypeCode, false, false);
         }
 
+        private bool _disposed;
+
         /// <summary>
         /// Handlers are detached before the timer is disposed and the lease released, so no renewal
         /// or scan can start against a page that is going away. The lease is released only if one
         /// is held.
         /// </summary>
-        private bool _disposed;
-
         public async ValueTask DisposeAsync()
         {
             _disposed = true;
