@@ -1,6 +1,6 @@
 -- Stand-in for the back-office program that keeps the master data (not part of this project): the
 -- rows it would have written, so that every job can be tried. Load it once into the database the
--- server made: sqlite3 002_Server/bin/Debug/net10.0/warehouse.db < stubs/sample-data.sql
+-- server made: sqlite3 Server/bin/Debug/net10.0/warehouse.db < stubs/sample-data.sql
 -- Ids are fixed, in the text form EF's SQLite provider stores. Rows the program itself fixes
 -- (statuses, the EC type, pallet, lot, product and stock-tracking types) are seeded by the server.
 -- Sample documents use their own series (BO) and SSCC serials from 900000001, so they never meet
