@@ -367,10 +367,10 @@ namespace Server.Client.Pages
 
             if(result != null && result.Data != null)
             {
-                DocumentLineAllocation? stockLevel = result.Data as DocumentLineAllocation;
-                if (stockLevel != null)
+                DocumentLineAllocation? editedAllocation = result.Data as DocumentLineAllocation;
+                if (editedAllocation != null)
                 {
-                    return stockLevel;
+                    return editedAllocation;
                 }
             }
 
@@ -503,14 +503,14 @@ namespace Server.Client.Pages
 
             // Renewal also runs when the API client reconnects, so a lease that lapsed while the
             // terminal was offline is taken again at once instead of waiting for the next tick.
-            apiClient.Connected += RenewDocumenLease;
+            apiClient.Connected += RenewDocumentLease;
             // The timer fires on a thread-pool callback, so the renewal goes through InvokeAsync
             // to run on the component's synchronization context. The page itself is passed as
             // state rather than captured.
             _timer = new Timer(s =>
             {
                 var page = (DocumentEdit)s!;
-                page.InvokeAsync(page.RenewDocumenLease);
+                page.InvokeAsync(page.RenewDocumentLease);
             },
                 this,
                 TimeSpan.FromSeconds(15),
@@ -524,7 +524,7 @@ namespace Server.Client.Pages
         DocumentLease? documentLease = null;
         private Timer _timer = null!;
 
-        private async Task RenewDocumenLease()
+        private async Task RenewDocumentLease()
         {
             // While disconnected the stored lease is kept untouched. It is renewed or reacquired
             // after the connection returns.
@@ -532,7 +532,7 @@ namespace Server.Client.Pages
 
             if (documentLease != null)
             {
-                Console.WriteLine("RenewDocumenLease - Renewing document lease...");
+                Console.WriteLine("RenewDocumentLease - Renewing document lease...");
                 // RenewAsync may return null, for example when the lease has already expired. The
                 // check below then acquires a fresh lease in the same call.
                 documentLease = await DocumentLeaseStore.RenewAsync(documentLease, TimeSpan.FromSeconds(30));
@@ -542,7 +542,7 @@ namespace Server.Client.Pages
             // null, so a document that could not be reserved at first keeps being retried.
             if (documentLease == null)
             {
-                Console.WriteLine("RenewDocumenLease - Acquiring document lease...");
+                Console.WriteLine("RenewDocumentLease - Acquiring document lease...");
                 documentLease = await DocumentLeaseStore.AcquireAsync(documentModel.Id.Value, CurrentTerminal.Id.Value, TimeSpan.FromSeconds(30));
             }
         }
@@ -718,11 +718,11 @@ namespace Server.Client.Pages
                         int copies = 1;
                         // A null unit sends no identifier list, which asks the print service for
                         // every label of the document.
-                        List<string>? handlingUnits = handlingUnit?.HandlingUnitIdentifier is not null
+                        List<string>? handlingUnitIdentifiers = handlingUnit?.HandlingUnitIdentifier is not null
                             ? new List<string> { handlingUnit.HandlingUnitIdentifier }
                             : null;
 
-                        var isPrinted = await apiHub.Terminal_PrintPalletLabelsAsync(terminalId, documentId, printer, report, copies, handlingUnits);
+                        var isPrinted = await apiHub.Terminal_PrintPalletLabelsAsync(terminalId, documentId, printer, report, copies, handlingUnitIdentifiers);
 
                         if (!isPrinted)
                         {
@@ -762,12 +762,12 @@ namespace Server.Client.Pages
                         string printer = CurrentTerminal.ExpPalletLabelPrinter;
                         string report = CurrentTerminal.ExpPalletLabelReport;
                         int copies = 1;
-                        List<string>? handlingUnits = handlingUnit?.HandlingUnitIdentifier is not null
+                        List<string>? handlingUnitIdentifiers = handlingUnit?.HandlingUnitIdentifier is not null
                             ? new List<string> { handlingUnit.HandlingUnitIdentifier }
                             : null;
 
 
-                        var isPrinted = await apiHub.Terminal_PrintPalletLabelsAsync(terminalId, documentId, printer, report, copies, handlingUnits);
+                        var isPrinted = await apiHub.Terminal_PrintPalletLabelsAsync(terminalId, documentId, printer, report, copies, handlingUnitIdentifiers);
 
                         if (!isPrinted)
                         {
@@ -1074,10 +1074,10 @@ namespace Server.Client.Pages
 
             if (relevantDocumentLineAllocation == null)
             {
-                var lastLine = selectedLine.DocumentLineAllocations.LastOrDefault();
-                if (lastLine != null && (lastLine.Lot?.SupplierLotCode == barcodeText || string.IsNullOrWhiteSpace(lastLine.Lot?.SupplierLotCode)))
+                var lastAllocation = selectedLine.DocumentLineAllocations.LastOrDefault();
+                if (lastAllocation != null && (lastAllocation.Lot?.SupplierLotCode == barcodeText || string.IsNullOrWhiteSpace(lastAllocation.Lot?.SupplierLotCode)))
                 {
-                    relevantDocumentLineAllocation = lastLine;
+                    relevantDocumentLineAllocation = lastAllocation;
                 }
             }
 
@@ -1285,8 +1285,7 @@ namespace Server.Client.Pages
 
                             var lot = lots.First();
 
-                            var quantityResult = await ShowQuantityDialog(1);
-                            var quantity = quantityResult ?? 1;
+                            var quantity = await ShowQuantityDialog(1) ?? 1;
 
                             lastAllocation.Lot = lot;
                             lastAllocation.Quantity = quantity;
@@ -1355,9 +1354,7 @@ namespace Server.Client.Pages
                                 relevantLot = lots.First();
                             }
 
-                            var relevantQuantity = 1m;
-
-                            await LoadProductAsync(parseResult.Product.Id.Value, foundProductPackaging?.Id, relevantLot, null, relevantQuantity);
+                            await LoadProductAsync(parseResult.Product.Id.Value, foundProductPackaging?.Id, relevantLot, null, 1);
 
                             StateHasChanged();
                             return true;
@@ -1404,9 +1401,8 @@ namespace Server.Client.Pages
                     await LoadProductAsync(parseResult.Product.Id.Value, null, null, null, parseResult.Gs1Data?.VariableCount ?? 1);
                     perf.Mark("After LoadProductAsync");
 
-                    var result = perf.Finish();
                     // Timing for incoming scans is logged only on success.
-                    await DiagnosticsService.LogPerfTraceAsync(result);
+                    await DiagnosticsService.LogPerfTraceAsync(perf.Finish());
 
                     await JSRuntime.InvokeVoidAsync("console.log", parseResult);
                     StateHasChanged();
@@ -1471,14 +1467,14 @@ namespace Server.Client.Pages
                 var sameProduct = dl.Product.Id == productId;
                 if (sameProduct)
                 {
-                    var dlpp = dl.ProductPackaging;
-                    if (dlpp == null)
+                    var linePackaging = dl.ProductPackaging;
+                    if (linePackaging == null)
                     {
                         return productPackagingId == null;
                     }
                     else
                     {
-                        return dlpp.Id == productPackagingId;
+                        return linePackaging.Id == productPackagingId;
                     }
                 }
                 return false;
@@ -1492,8 +1488,8 @@ namespace Server.Client.Pages
                 // Asking before adding an unreserved product applies only when some line has an
                 // ordered quantity. Free-form documents with no ordered lines add products without
                 // a prompt, and so do callers passing confirm false.
-                var hasLinesAlready = documentModel.DocumentLines.Any(dl => dl.OrderedQuantity > 0);
-                if (confirm && hasLinesAlready)
+                var hasOrderedLines = documentModel.DocumentLines.Any(dl => dl.OrderedQuantity > 0);
+                if (confirm && hasOrderedLines)
                 {
                     var result = await DialogService.ShowMessageBox(
                         "Adicionar produto extra?",
@@ -1522,7 +1518,7 @@ namespace Server.Client.Pages
                 // exists, the unit becomes null.
                 var selectedUoMOption = documentLine.UomOptions.FirstOrDefault(uo => uo.Uom.Id == selectedProductModel.UOM.Id);
 
-                if (documentModel.DocumentType.OperationType == OperationType.Incoming && documentModel.DocumentType.OperationType == OperationType.Incoming)
+                if (documentModel.DocumentType.OperationType == OperationType.Incoming)
                 {
                     selectedUoMOption = documentLine.PurchaseUomOptions.FirstOrDefault(uo => uo.Uom.Id == selectedProductModel.DefaultPurchaseUOMId);
                 }
@@ -1558,7 +1554,7 @@ namespace Server.Client.Pages
                 lot = CreateLotForProduct(selectedProductModel.GetEntity());
             }
 
-            var line = new DocumentLineAllocationModel()
+            var newAllocation = new DocumentLineAllocationModel()
             {
                 Product = selectedProductModel,
                 Lot = lot,
@@ -1570,13 +1566,13 @@ namespace Server.Client.Pages
 
             // The dialog edits the allocation's own entity (GetEntity returns it), so the
             // allocation added below carries the edits; a null result is a cancel.
-            var editedLineAllocation = await ShowDocumentLineAllocationDetailDialog(line.GetEntity(), documentLine.GetEntity());
+            var editedLineAllocation = await ShowDocumentLineAllocationDetailDialog(newAllocation.GetEntity(), documentLine.GetEntity());
             if (editedLineAllocation == null) { return; }
             documentLine = ReloadedLine(documentLine);
 
-            if (line != null)
+            if (newAllocation != null)
             {
-                documentLine.DocumentLineAllocations.Add(line);
+                documentLine.DocumentLineAllocations.Add(newAllocation);
                 documentLine.RecalculateQuantity();
 
                 // A new line joins the document only after the dialog is confirmed, so cancelling
@@ -1919,7 +1915,7 @@ namespace Server.Client.Pages
         {
             _disposed = true;
             LayoutService.OnTextInputAction -= HandleTextInputAction;
-            apiClient.Connected -= RenewDocumenLease;
+            apiClient.Connected -= RenewDocumentLease;
 
             if (_timer != null)
             {
