@@ -32,7 +32,7 @@ public class DocumentCardComponent : ComponentBase
         __builder.OpenComponent<MudBlazor.MudCard>(1);
         // Passed attributes are applied before Elevation, so the fixed Elevation of 0 below
         // replaces any Elevation the parent sends.
-        __builder.AddMultipleAttributes(2, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, object>>>((System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, object>>)(AdditionalAttributes)));
+        __builder.AddMultipleAttributes(2, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, object>>>(AdditionalAttributes));
         __builder.AddComponentParameter(3, "Elevation", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(0));
         __builder.AddAttribute(4, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder2 => {
             __builder2.OpenComponent<MudBlazor.MudCardContent>(5);
@@ -47,7 +47,7 @@ public class DocumentCardComponent : ComponentBase
                 __builder3.CloseComponent();
                 __builder3.AddMarkupContent(12, "\r\n            ");
                 __builder3.OpenComponent<MudBlazor.MudChip<string>>(13);
-                __builder3.AddComponentParameter(14, "Size", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<MudBlazor.Size>>(new Size?(Size.Small)));
+                __builder3.AddComponentParameter(14, "Size", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<MudBlazor.Size>>(Size.Small));
                 // A null status leaves "background-color: ;" in the style string, so the chip
                 // falls back to its default colour but the text stays white.
                 __builder3.AddComponentParameter(15, "Style", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>("height: 20px; margin:0; background-color: " + Document.DocumentStatus?.Color + "; color: white"));

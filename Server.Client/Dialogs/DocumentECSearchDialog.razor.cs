@@ -162,7 +162,7 @@ public class DocumentECSearchDialog : ComponentBase
 
     private async Task<TableData<DocumentModel>> ServerReload(TableState state, CancellationToken token)
     {
-        var include = new[] { $"{nameof(Document.Customer)}", $"{nameof(Document.Customer)}.{nameof(Document.Customer.CustomerAddresses)}", $"{nameof(Document.DeliveryCustomerAddress)}" };
+        var include = new[] { nameof(Document.Customer), $"{nameof(Document.Customer)}.{nameof(Document.Customer.CustomerAddresses)}", nameof(Document.DeliveryCustomerAddress) };
         // Only documents of the EC type in Confirmed status are listed. When no Customer is given,
         // CustomerId is passed as null.
         var filter = new DocumentFilter() { DocumentTypeId = DocumentType.ECId, DocumentStatusIds = new() { DocumentStatus.ConfirmedId }, CustomerId = Customer?.Id };

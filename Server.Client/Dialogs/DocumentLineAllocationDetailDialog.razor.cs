@@ -81,7 +81,7 @@ public class DocumentLineAllocationDetailDialog : ComponentBase
     /// <summary>
     /// Sequence numbers are fixed literals, one per position in the tree, so Blazor's diff can
     /// match frames between renders. The ranges do not overlap: title 4-7, content 9-152, actions
-    /// 158-173.
+    /// 158-179.
     /// </summary>
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -393,7 +393,7 @@ public class DocumentLineAllocationDetailDialog : ComponentBase
                 // Replaces the allocation's Lot with the fetched instance that has the same Id, so
                 // the select shows it as chosen. If the lot is not in the fetched list, Lot
                 // becomes null.
-                DocumentLineAllocation.Lot = Lots.FirstOrDefault(u => u.Id == DocumentLineAllocation.Lot.Id);
+                DocumentLineAllocation.Lot = Lots.FirstOrDefault(lot => lot.Id == DocumentLineAllocation.Lot.Id);
             }
         }
             

@@ -164,8 +164,8 @@ public partial class DocumentNew
         // OnOriginLocationChanged.
         if (DocumentModel.DocumentType.OperationType == OperationType.Incoming)
         {
-            var dl = await LocationService.GetAllAsync(new LocationFilter() { HasStock = true }, new string[] { "Parent" });
-            DestinationLocations = dl
+            var destinationLocations = await LocationService.GetAllAsync(new LocationFilter() { HasStock = true }, new string[] { "Parent" });
+            DestinationLocations = destinationLocations
                 .Where(l => l.Parent != null)
                 .GroupBy(l => l.Parent.Id)
                 .ToDictionary(g => g.First().Parent, g => g.ToList());
@@ -189,11 +189,11 @@ public partial class DocumentNew
     {
         if (e.PropertyName == nameof(DocumentModel.Customer) && DocumentModel.DocumentType.OperationType == OperationType.Outgoing)
         {
-            var c1 = OriginDocument?.Customer?.Id;
-            var c2 =  DocumentModel.Customer?.Id;
+            var originCustomerId = OriginDocument?.Customer?.Id;
+            var selectedCustomerId =  DocumentModel.Customer?.Id;
             // Comparing ids rather than instances, because SearchCustomer and SearchOriginDocument
             // each wrap the customer in a new CustomerModel.
-            if (c1 != c2)
+            if (originCustomerId != selectedCustomerId)
             {
                 OriginDocument = null;
             }
@@ -303,12 +303,10 @@ public partial class DocumentNew
         if (result == null || result.Data == null || (result.Data is Supplier == false))
             return;
 
-        var supplierRes = result.Data as Supplier;
+        var selectedSupplier = result.Data as Supplier;
 
         string[] supplierIncludes = ["SupplierProductTypes", "SupplierLayingHouses"];
-        var supplier2 = await SupplierService.FindByIdAsync(supplierRes.Id.Value, supplierIncludes);
-        
-        DocumentModel.Supplier = supplier2;
+        DocumentModel.Supplier = await SupplierService.FindByIdAsync(selectedSupplier.Id.Value, supplierIncludes);
     }
 
     private async Task SearchCustomer()
@@ -332,14 +330,14 @@ public partial class DocumentNew
         if (result == null || result.Data == null || (result.Data is Customer == false))
             return;
 
-        var customerRes = result.Data as Customer;
+        var selectedCustomer = result.Data as Customer;
 
         // Choosing the same customer again returns early, so it does not raise PropertyChanged and
         // reset the delivery address or drop the source order.
-        if (DocumentModel.Customer?.Id == customerRes.Id)
+        if (DocumentModel.Customer?.Id == selectedCustomer.Id)
             return;
         
-        DocumentModel.Customer = new CustomerModel(customerRes);
+        DocumentModel.Customer = new CustomerModel(selectedCustomer);
     }
     
 
@@ -371,9 +369,7 @@ public partial class DocumentNew
         if (result == null || result.Data == null || (result.Data is Document == false))
             return;
 
-        var document = result.Data as Document;
-        
-        OriginDocument = document;
+        OriginDocument = result.Data as Document;
         
         DocumentModel.Customer = new CustomerModel(OriginDocument.Customer);
         DocumentModel.CustomerDocumentReference = OriginDocument.CustomerDocumentReference;
