@@ -1,5 +1,5 @@
 -- Stand-in for the back-office program that keeps the master data (not part of this project): the
--- rows it would have written, so that every job can be tried. Load it once into the database the
+-- rows it would have written, so that every page can be tried. Load it once into the database the
 -- server made: sqlite3 Server/bin/Debug/net10.0/warehouse.db < stubs/sample-data.sql
 -- Ids are fixed, in the text form EF's SQLite provider stores. Rows the program itself fixes
 -- (statuses, the EC type, pallet, lot, product and stock-tracking types) are seeded by the server.

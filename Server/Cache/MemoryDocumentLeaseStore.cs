@@ -31,7 +31,6 @@ public class MemoryDocumentLeaseStore : IDocumentLeaseStore
         try
         {
             var now = DateTimeOffset.UtcNow;
-            var expired = new List<DocumentLease>();
             foreach (var kvp in _activeLeases)
             {
                 var lease = kvp.Value;
@@ -208,9 +207,9 @@ public class MemoryDocumentLeaseStore : IDocumentLeaseStore
             
             if (reason != EvictionReason.Removed)
             {
-                if (_activeLeases.TryGetValue(docId, out var doc) && doc != null && (reason == EvictionReason.Replaced || doc == value))
+                if (_activeLeases.TryGetValue(docId, out var activeLease) && activeLease != null && (reason == EvictionReason.Replaced || activeLease == value))
                 {
-                    _ = store._apiHubContext.Clients.All.DocumentLease_Updated(doc);
+                    _ = store._apiHubContext.Clients.All.DocumentLease_Updated(activeLease);
                 }
             }
 

@@ -13,7 +13,7 @@ public class ApiController(IAppHelperService appHelperService, ILogger<ApiContro
     public async Task<IActionResult> DownloadUpdate(string applicationType, string? version)
     {
         var updatesDirectory = Path.GetFullPath(string.IsNullOrEmpty(_appHelperService.UpdatesDirectory) ? "." : _appHelperService.UpdatesDirectory);
-        var appUpdateDirectory = Path.GetFullPath(Path.Join(updatesDirectory, applicationType.ToString()));
+        var appUpdateDirectory = Path.GetFullPath(Path.Join(updatesDirectory, applicationType));
         var relativeDirectory = Path.GetRelativePath(updatesDirectory, appUpdateDirectory);
         if (relativeDirectory == "." || relativeDirectory == ".."
             || relativeDirectory.StartsWith(".." + Path.DirectorySeparatorChar)

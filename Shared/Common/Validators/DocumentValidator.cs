@@ -15,15 +15,15 @@ public class DocumentValidator
     {
         var type = d.DocumentType?.OperationType;
         return FirstBroken(
-            (!Set(d.DocumentType, d.DocumentTypeId), "Tipo de documento não definido"),
-            (!Set(d.Series, d.SeriesId), "Série não definida"),
-            (!Set(d.DocumentStatus, d.DocumentStatusId), "Estado do documento não definido"),
-            (type == OperationType.Incoming && !Set(d.Supplier, d.SupplierId), "Fornecedor não definido"),
-            (type == OperationType.Outgoing && !Set(d.Customer, d.CustomerId), "Cliente não definido"),
-            (type is OperationType.Outgoing or OperationType.Internal or OperationType.External && !Set(d.OriginLocation, d.OriginLocationId), "Local de origem não definido"),
-            (type is OperationType.Incoming or OperationType.Internal or OperationType.External && !Set(d.DestinationLocation, d.DestinationLocationId), "Local de destino não definido"),
-            (type == OperationType.External && !Set(d.Driver, d.DriverId), "Motorista não definido"),
-            (type == OperationType.External && !Set(d.Vehicle, d.VehicleId), "Viatura não definida"));
+            (!IsSet(d.DocumentType, d.DocumentTypeId), "Tipo de documento não definido"),
+            (!IsSet(d.Series, d.SeriesId), "Série não definida"),
+            (!IsSet(d.DocumentStatus, d.DocumentStatusId), "Estado do documento não definido"),
+            (type == OperationType.Incoming && !IsSet(d.Supplier, d.SupplierId), "Fornecedor não definido"),
+            (type == OperationType.Outgoing && !IsSet(d.Customer, d.CustomerId), "Cliente não definido"),
+            (type is OperationType.Outgoing or OperationType.Internal or OperationType.External && !IsSet(d.OriginLocation, d.OriginLocationId), "Local de origem não definido"),
+            (type is OperationType.Incoming or OperationType.Internal or OperationType.External && !IsSet(d.DestinationLocation, d.DestinationLocationId), "Local de destino não definido"),
+            (type == OperationType.External && !IsSet(d.Driver, d.DriverId), "Motorista não definido"),
+            (type == OperationType.External && !IsSet(d.Vehicle, d.VehicleId), "Viatura não definida"));
     }
 
     public ValidationResult ValidateLines(Document d)
@@ -31,13 +31,13 @@ public class DocumentValidator
         var lines = d.DocumentLines ?? [];
         var allocations = lines.SelectMany(l => l.DocumentLineAllocations ?? []).ToList();
         return FirstBroken(
-            (lines.Any(l => !Set(l.Product, l.ProductId)), "Linha sem produto"),
-            (lines.Any(l => !Set(l.UOM, l.UOMId)), "Linha sem unidade"),
-            (allocations.Any(a => a.Product?.StockTrackingType?.Code == "lot" && !Set(a.Lot, a.LotId)), "Lote não definido"),
+            (lines.Any(l => !IsSet(l.Product, l.ProductId)), "Linha sem produto"),
+            (lines.Any(l => !IsSet(l.UOM, l.UOMId)), "Linha sem unidade"),
+            (allocations.Any(a => a.Product?.StockTrackingType?.Code == "lot" && !IsSet(a.Lot, a.LotId)), "Lote não definido"),
             (lines.Any(l => l.Quantity < 0) || allocations.Any(a => a.Quantity < 0), "Quantidade negativa"));
     }
 
-    private static bool Set(object? navigation, Guid? id) => navigation != null || id != null;
+    private static bool IsSet(object? navigation, Guid? id) => navigation != null || id != null;
 
     private static ValidationResult FirstBroken(params (bool Broken, string Reason)[] rules) =>
         rules.FirstOrDefault(r => r.Broken) is { Broken: true } r ? new(false, r.Reason) : new(true, string.Empty);
