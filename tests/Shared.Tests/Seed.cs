@@ -7,7 +7,7 @@ namespace Shared.Tests;
 internal static class Seed
 {
     public static readonly Guid Unit = Guid.NewGuid(), Box = Guid.NewGuid(), SeriesId = Guid.NewGuid(), Site = Guid.NewGuid(), Store1 = Guid.NewGuid(), Store2 = Guid.NewGuid(),
-        Receipt = Guid.NewGuid(), Transfer = Guid.NewGuid(), Egg = Guid.NewGuid(), Packed = Guid.NewGuid(), Tray = Guid.NewGuid();
+        Receipt = Guid.NewGuid(), Transfer = Guid.NewGuid(), Egg = Guid.NewGuid(), Packed = Guid.NewGuid(), Carton = Guid.NewGuid();
 
     public static TestDb Create()
     {
@@ -23,7 +23,7 @@ internal static class Seed
             new DocumentType { Id = Transfer, Code = "GT", OperationType = OperationType.Internal },
             new Product { Id = Egg, Reference = "OVA", Name = "Ovo Cru", ProductTypeId = ProductType.RawEggId, UOMId = Unit, ProductUoms = [new() { UOMId = Box, Factor = 30 }] },
             new Product { Id = Packed, Reference = "EMB1", Name = "Ovo Embalado", ProductTypeId = ProductType.PackagedEggId, UOMId = Unit },
-            new Product { Id = Tray, Reference = "CX9", Name = "Caixa", UOMId = Unit });
+            new Product { Id = Carton, Reference = "CX9", Name = "Caixa", UOMId = Unit });
         context.SaveChanges();
         return db;
     }

@@ -34,7 +34,7 @@ public class ServiceTests
         Assert.Equal("2:Ovo Cru,Ovo Embalado", await Names(1, 10, "OVO", new()));
         Assert.Equal("1:Caixa", await Names(1, 10, "cx9", new()));
         Assert.Equal("1:Ovo Embalado", await Names(1, 10, null, new() { ExcludedIds = [Egg], ProductTypeIds = [ProductType.RawEggId, ProductType.PackagedEggId] }));
-        await AddAsync(db, Document(Receipt, DocumentStatus.FinishedId, Allocation(Tray, 4, to: Store1)), Document(Receipt, DocumentStatus.OpenId, Allocation(Egg, 4, to: Store1)));
+        await AddAsync(db, Document(Receipt, DocumentStatus.FinishedId, Allocation(Carton, 4, to: Store1)), Document(Receipt, DocumentStatus.OpenId, Allocation(Egg, 4, to: Store1)));
         Assert.Equal("1:Caixa", await Names(1, 10, null, new() { HasStock = true }));
     }
 
@@ -121,11 +121,11 @@ public class ServiceTests
         var (kept, dropped) = (document.DocumentLines[0], document.DocumentLines[1]);
 
         // The pages set navigations and may leave foreign keys stale; referenced rows are never written.
-        kept.Product = new Product { Id = Tray, Name = "Alterado" };
+        kept.Product = new Product { Id = Carton, Name = "Alterado" };
         document.DocumentType.Code = "XX";
         kept.DocumentLineAllocations[0].Quantity = 7;
         kept.DocumentLineAllocations.RemoveAt(1);
-        kept.DocumentLineAllocations.Add(Allocation(Tray, 3, to: Store2));
+        kept.DocumentLineAllocations.Add(Allocation(Carton, 3, to: Store2));
         document.DocumentLines.Remove(dropped);
         document.DocumentLines.Add(new DocumentLine { ProductId = Packed, DocumentLineAllocations = [Allocation(Packed, 9, to: Store2)] });
         await documents.SaveDocumentAsync(document);
